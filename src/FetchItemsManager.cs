@@ -37,7 +37,7 @@ public class FetchItemsManager : MonoBehaviour
     /// </summary>
     private void EmptyPostit()
     {
-        Transform[] postChildren = itemListContainer.GetComponentsInChildren<Transform>();
+        Transform[] postChildren = itemListContainer.GetComponentsInChildren<Transform>(true);
         foreach (var item in postChildren)
         {
             if (!item.name.Equals("ListTitle") && !item.name.Equals("ItemList"))

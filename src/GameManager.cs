@@ -409,7 +409,7 @@ public class GameManager : MonoBehaviour
             {
                 // Dá Fade In
                 PlayLoadedAnimation();
-                currentScene = null;
+                currentScene = new SceneSettings { Name = "EmptyScene" };
 
                 while (isFading)
                 {
@@ -456,6 +456,7 @@ public class GameManager : MonoBehaviour
                     currentTimeManager.currentTime = auxCurrentTime;
                     currentTimeManager.totalTime = auxTotalTime;
                     currentScenesManager.fetchActive = auxIsFetching;
+                    currentScenesManager.itemPostIt.SetActive(auxIsFetching);
                     currentScenesManager.finishedFetching = auxFetchFinished;
                     currentScenesManager.atticOpen = auxAtticOpen;
                     currentFetchItemsManager.generatedObjects = auxItemsSaved;

@@ -173,6 +173,7 @@ public class PointClicker : MonoBehaviour
                 }
                 SetMousePositon(chosenPoint.position);
             }else{
+                chosenPoint = thisInteractable.propWaypoints[0];
                 SetMousePositon(thisInteractable.propWaypoints[0].position); //sets the waypoint to move, only if the closest waypoint 
             }
         }else{
