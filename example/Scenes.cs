@@ -52,7 +52,7 @@ public static class Scenes
 
     static Sprite Art(string name) => new Sprite { name = name };
     static AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
-    static void On(UnityEventBase e, UnityAction call) => UnityEventTools.AddVoidPersistentListener(e, call);
+    static void On(UnityEvent e, UnityAction call) => UnityEventTools.AddPersistentListener(e, call);
     static void On(UnityEventBase e, UnityAction<bool> call, bool value) => UnityEventTools.AddBoolPersistentListener(e, call, value);
 
     static TMP_Text Text(string name, Transform parent, float x, float y, string id = null, string text = "")
@@ -153,7 +153,7 @@ public static class Scenes
         Waypoints(anon, -130, -150, 130, -150);
         var dialogue = new Step
         {
-            type = DIALOGUE, interactionID = name, zoomTarget = Make("ZoomTarget", anon.transform, 0, 40).transform, zoomValue = 3, zoomSpeed = 0.5f,
+            type = DIALOGUE, zoomTarget = Make("ZoomTarget", anon.transform, 0, 40).transform, zoomValue = 3, zoomSpeed = 0.5f,
             dialogueFlow = new[] { Speech(name + "_line1"), PropSpeech(anon, name + "_line2") }, onDialogueEnd = new UnityEvent()
         };
         anon.FullInteraction = new[] { dialogue, PropSpeech(anon, name + "_repeat") };
@@ -206,7 +206,7 @@ public static class Scenes
         close.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
         painting.FullInteraction = new[] { new Step
         {
-            type = INSPECT, interactionID = "painting", inspectSprite = close.GetComponent<SpriteRenderer>(), zoomTarget = painting.transform, zoomValue = 2.5f, zoomSpeed = 0.5f,
+            type = INSPECT, inspectSprite = close.GetComponent<SpriteRenderer>(), zoomTarget = painting.transform, zoomValue = 2.5f, zoomSpeed = 0.5f,
             dialogueFlow = new[] { Speech("painting_1"), Speech("painting_2") }
         } };
         painting.FullInteraction[0].dialogueFlow[0].interactionText = "A painting of the house.";
@@ -266,7 +266,7 @@ public static class Scenes
         Slider Volume(string name, float y, UnityAction call)
         {
             var slider = Ui(name, options.transform, 100, y, 400, 40).AddComponent<Slider>();
-            On(slider.onValueChanged, call);
+            UnityEventTools.AddVoidPersistentListener(slider.onValueChanged, call);
             Text(name + "Label", options.transform, -250, y, "opt_" + name.ToLowerInvariant());
             return slider;
         }

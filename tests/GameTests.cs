@@ -49,6 +49,7 @@ public class GameTests : World
         Assert.Equal(0, Rooms.introGamePanel.alpha);
         Assert.All(Game.scenes, s => Assert.Equal(s.startingCoords, s.lastSavedCoords));
         Assert.True(Game.mainMenuButton.activeSelf);
+        Assert.Contains("GameMusic", Sounds);
     }
 
     [Fact]
@@ -84,6 +85,7 @@ public class GameTests : World
         Assert.Equal(new Vector2(-4.5f, -1.7f), (Vector2)Find<Transform>("MousePoint").position);
         Assert.True(Until(() => Player.hasSpeech.Count > 0, 5));
         Assert.Equal("A dusty plant.", Speech.GetComponent<TMP_Text>().text);
+        Assert.Equal(Find<SpriteRenderer>("Derpy").flipX, Player.flippedSpeechBox.enabled);
         Assert.Contains("Rustle", Sounds);
         Assert.Equal("Front", Find<SpriteRenderer>("Plant(Clone)").sortingLayerName);
         Run("wait 2.5", "point 0 -4");
@@ -111,15 +113,17 @@ public class GameTests : World
     }
 
     [Fact]
-    public void DialogueStartsTheFetchAndLaterTapsRepeatItsLine()
+    public void DialogueStartsTheFetchAndLaterTapsRepeatItsLineInTheChosenLanguage()
     {
+        Run("wait 2", "set Language 1");
         NewGame();
         Talk("Anon_1");
         Assert.True(Rooms.fetchActive);
         Assert.True(Rooms.itemPostIt.activeSelf);
+        Assert.Equal("Encontra:", Find<TMP_Text>("ListTitle").text);
         Tap(Prop("Anon_1"));
         Run("wait 1");
-        Assert.Contains("text BubbleText: Did you find them yet?", Look());
+        Assert.Contains("text BubbleText: Já as encontraste?", Look());
         Assert.Equal(GameManager.GameStates.PLAYING, State);
     }
 
@@ -129,7 +133,10 @@ public class GameTests : World
         NewGame();
         Tap(new Vector2(5, -2));
         Run("wait 2");
-        Walk("KitchenDoor", "DerpyKitchen");
+        Tap(Prop("KitchenDoor"));
+        Assert.True(Until(() => State == GameManager.GameStates.LOADING, 5));
+        Assert.Contains("Door", Sounds);
+        Assert.True(Until(() => Playing("DerpyKitchen")));
         Assert.Equal("DerpyKitchenBG", Find<SpriteRenderer>("SceneBG").sprite.name);
         Assert.Same(Game.scenes[2].camConfiner.points, Rooms.currentCamConfiner.points);
         Assert.Equal(new Vector3(0, -3, 0), Player.transform.position);
@@ -163,6 +170,14 @@ public class GameTests : World
         GoTo(HALLWAY);
         Assert.True(Find<Interaction>("Anon_2(Clone)").gameObject.activeSelf);
         Assert.False(Find<Interaction>("Anon_1(Clone)").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AFetchAsksForAtMostEveryItemOnce()
+    {
+        Run("wait 2");
+        Game.anonItemsCount = 12;
+        Assert.Equal(Scenes.Items, Game.FetchAnonItems().Select(i => i.name).OrderBy(n => n));
     }
 
     [Fact]

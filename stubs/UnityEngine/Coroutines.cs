@@ -13,7 +13,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float time => (float)now;
-        public static float unscaledTime => (float)unscaledNow;
     }
 
     public class YieldInstruction { }

@@ -31,14 +31,14 @@ namespace UnityEngine.Events
 
         public int GetPersistentEventCount() => m_PersistentCalls.Count;
 
-        // Persistent calls by mode: 0 no argument, 1 the event's argument, 2 a bool, 3 a string.
-        protected void Call(object[] args, Type dynamicType)
+        // Persistent calls by mode: 0 no argument, 1 a bool, 2 a string.
+        protected void Call(object[] args)
         {
             foreach (var call in m_PersistentCalls.ToList())
             {
                 if (!call.target) continue;
-                var types = new[] { Type.EmptyTypes, new[] { dynamicType }, new[] { typeof(bool) }, new[] { typeof(string) } }[call.mode];
-                var arguments = new[] { null, args, new object[] { call.boolArgument }, new object[] { call.stringArgument } }[call.mode];
+                var types = new[] { Type.EmptyTypes, new[] { typeof(bool) }, new[] { typeof(string) } }[call.mode];
+                var arguments = new[] { null, new object[] { call.boolArgument }, new object[] { call.stringArgument } }[call.mode];
                 Invoke(call.target.GetType().GetMethod(call.methodName, types), call.target, arguments);
             }
             foreach (var listener in runtime.ToList()) Invoke(listener.Method, listener.Target, args);
@@ -52,8 +52,7 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => runtime.Add(call);
-        public void RemoveListener(UnityAction call) => runtime.Remove(call);
-        public void Invoke() => Call(new object[0], null);
+        public void Invoke() => Call(new object[0]);
     }
 
     [Serializable]
@@ -61,7 +60,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) => runtime.Add(call);
         public void RemoveListener(UnityAction<T0> call) => runtime.Remove(call);
-        public void Invoke(T0 arg0) => Call(new object[] { arg0 }, typeof(T0));
+        public void Invoke(T0 arg0) => Call(new object[] { arg0 });
     }
 }
 
@@ -77,9 +76,8 @@ namespace UnityEditor.Events
             });
 
         public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call) => Add(unityEvent, call, 0);
-        public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call) => Add(unityEvent, call, 1);
         public static void AddVoidPersistentListener(UnityEventBase unityEvent, UnityAction call) => Add(unityEvent, call, 0);
-        public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument) => Add(unityEvent, call, 2, argument);
-        public static void AddStringPersistentListener(UnityEventBase unityEvent, UnityAction<string> call, string argument) => Add(unityEvent, call, 3, false, argument);
+        public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument) => Add(unityEvent, call, 1, argument);
+        public static void AddStringPersistentListener(UnityEventBase unityEvent, UnityAction<string> call, string argument) => Add(unityEvent, call, 2, false, argument);
     }
 }

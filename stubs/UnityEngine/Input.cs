@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None = 0, Escape = 27, Mouse0 = 323 }
+    public enum KeyCode { Escape = 27, Mouse0 = 323 }
 
     public static class Input
     {

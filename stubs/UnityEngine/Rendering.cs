@@ -58,7 +58,6 @@ namespace UnityEngine
         public void SetTrigger(string name) => parameters[name] = true;
         public void ResetTrigger(string name) => parameters[name] = false;
         public void SetLayerWeight(int layerIndex, float weight) => layerWeights[layerIndex] = weight;
-        public float GetLayerWeight(int layerIndex) => layerWeights.TryGetValue(layerIndex, out var weight) ? weight : 0;
         public void Play(string stateName) => state = stateName;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
