@@ -17,6 +17,12 @@ public static class Commands
         var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return;
         Console.WriteLine("> " + line);
+        try { Run(words, line); }
+        catch (FormatException) { Console.WriteLine($"not a number in: {line}"); }
+    }
+
+    static void Run(string[] words, string line)
+    {
         switch (words[0])
         {
             case "wait" when words.Length == 2:

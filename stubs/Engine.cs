@@ -20,10 +20,9 @@ namespace UnityEngine
         internal static string pendingScene;
         internal static AsyncOperation pendingLoad;
         internal static bool building, running;
-        internal static Texture2D cursor;
 
         public static bool quit { get; internal set; }
-        public static Texture2D Cursor => cursor;
+        public static Texture2D Cursor { get; internal set; }
 
         public static IEnumerable<AudioClip> Sounds() => Object.FindObjectsOfType<AudioSource>().SelectMany(s => s.playing);
 
@@ -70,7 +69,7 @@ namespace UnityEngine
             Input.up.Clear();
             Input.mousePosition = Vector3.zero;
             Screen.fullScreen = true;
-            cursor = null;
+            Cursor = null;
             PlayerPrefs.path = null;
             Steamworks.SteamClient.Shutdown();
             Steamworks.Data.Achievement.achieved.Clear();
@@ -108,11 +107,7 @@ namespace UnityEngine
             Resume(false);
             foreach (var b in Behaviours(true)) Call(b, "LateUpdate");
             Resume(true);
-            foreach (var obj in destroyQueue.ToList())
-            {
-                if (obj is GameObject go) DestroyNow(go);
-                else if (obj is Component c) { c.go.components.Remove(c); c.destroyed = true; }
-            }
+            foreach (var go in destroyQueue.OfType<GameObject>().ToList()) DestroyNow(go);
             destroyQueue.Clear();
             coroutines.RemoveAll(c => c.done || !c.owner);
             Input.down.Clear();

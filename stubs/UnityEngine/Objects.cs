@@ -45,19 +45,18 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
 
+        // Given a component, returns the clone's matching component.
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            var source = original as GameObject ?? ((Component)(Object)original).gameObject;
+            var component = original as Component;
+            var source = original as GameObject ?? component.gameObject;
             var clone = Serialization.Clone(source, parent);
-            if (original is GameObject) return (T)(Object)clone;
-            return (T)(Object)clone.components[source.components.IndexOf((Component)(Object)original)];
+            return (T)(component ? clone.components[source.components.IndexOf(component)] : (Object)clone);
         }
 
         public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object =>
             Engine.SceneObjects().Where(go => includeInactive || go.activeInHierarchy)
                 .SelectMany(go => go.components.OfType<T>()).ToArray();
-
-        public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>(false).FirstOrDefault();
     }

@@ -71,7 +71,7 @@ namespace UnityEngine
 
     public static class Cursor
     {
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => Engine.cursor = texture;
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => Engine.Cursor = texture;
     }
 
     public static class Screen

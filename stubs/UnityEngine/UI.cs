@@ -108,6 +108,7 @@ namespace TMPro
             get => m_Value;
             set
             {
+                value = Math.Max(0, Math.Min(value, options.Count - 1));
                 if (m_Value == value) return;
                 m_Value = value;
                 onValueChanged.Invoke(value);
