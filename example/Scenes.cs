@@ -232,11 +232,8 @@ public static class Scenes
         };
     }
 
-    static GameObject Item(string name)
-    {
-        var item = Prop(name, 0, 0, 60, 60, null, new Step { type = COLLECT, interactionID = "item_" + name.ToLowerInvariant() });
-        return item.gameObject;
-    }
+    static GameObject Item(string name) =>
+        Prop(name, 0, 0, 60, 60, null, new Step { type = COLLECT, interactionID = "item_" + name.ToLowerInvariant() }).gameObject;
 
     static void Boot()
     {
