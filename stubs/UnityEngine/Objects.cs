@@ -97,7 +97,6 @@ namespace UnityEngine
             var component = (Component)Activator.CreateInstance(type, true);
             component.go = this;
             components.Add(component);
-            Serialization.FillDefaults(component);
             if (!Engine.building && components.Count > 1 && activeInHierarchy && !isAsset) Engine.Wake(component);
             return component;
         }
