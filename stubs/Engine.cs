@@ -71,6 +71,8 @@ namespace UnityEngine
             Screen.fullScreen = true;
             Cursor = null;
             PlayerPrefs.path = null;
+            Debug.last = null;
+            Debug.repeats = 0;
             Steamworks.SteamClient.Shutdown();
             Steamworks.Data.Achievement.achieved.Clear();
         }

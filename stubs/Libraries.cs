@@ -131,7 +131,7 @@ namespace Steamworks
 
         public static void Init(uint appid, bool asyncCallbacks = true)
         {
-            if (IsValid) throw new InvalidOperationException("Calling SteamClient.Init but is already initialized");
+            if (IsValid) throw new InvalidOperationException("The Steam client was started twice");
             IsValid = true;
         }
 

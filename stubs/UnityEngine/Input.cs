@@ -30,7 +30,7 @@ namespace UnityEngine.InputSystem
         public List<InputAction> actionList;
 
         public InputAction this[string actionNameOrId] =>
-            actionList.FirstOrDefault(a => a.name == actionNameOrId) ?? throw new KeyNotFoundException($"Cannot find action '{actionNameOrId}'");
+            actionList.FirstOrDefault(a => a.name == actionNameOrId) ?? throw new KeyNotFoundException($"No input action is named {actionNameOrId}");
 
         // A left press performs the actions bound to the left button.
         internal void Press()
@@ -62,7 +62,6 @@ namespace UnityEngine.InputSystem.EnhancedTouch
 {
     public static class EnhancedTouchSupport
     {
-        public static bool enabled { get; private set; }
-        public static void Enable() => enabled = true;
+        public static void Enable() { }
     }
 }

@@ -80,7 +80,7 @@ namespace UnityEngine
         // The int form excludes max.
         public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
 
-        // The float form includes both ends, in either order.
+        // The float form includes min and stops short of max, in either order.
         public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
     }
 }

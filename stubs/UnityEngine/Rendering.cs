@@ -50,14 +50,13 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1;
         readonly Dictionary<string, bool> parameters = new Dictionary<string, bool>();
-        readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
         string state;
 
         public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var value) && value;
         public void SetTrigger(string name) => parameters[name] = true;
         public void ResetTrigger(string name) => parameters[name] = false;
-        public void SetLayerWeight(int layerIndex, float weight) => layerWeights[layerIndex] = weight;
+        public void SetLayerWeight(int layerIndex, float weight) { }
         public void Play(string stateName) => state = stateName;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

@@ -11,8 +11,8 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        static string last;
-        static int repeats;
+        internal static string last;
+        internal static int repeats;
 
         // One line each, errors to standard error; a line repeated at once is counted, as a collapsed console does.
         static void Write(string line, bool error)

@@ -65,7 +65,7 @@ namespace UnityEngine.UI
         {
             foreach (var graphic in GetComponentsInChildren<Graphic>())
                 if (graphic.enabled && graphic.Contains(eventData.position))
-                    resultAppendList.Add(new RaycastResult { gameObject = graphic.gameObject });
+                    resultAppendList.Add(new RaycastResult());
         }
     }
 }
@@ -80,10 +80,7 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) { }
     }
 
-    public struct RaycastResult
-    {
-        public GameObject gameObject;
-    }
+    public struct RaycastResult { }
 }
 
 namespace TMPro
