@@ -52,7 +52,7 @@ public static class Scenes
 
     static Sprite Art(string name) => new Sprite { name = name };
     static AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
-    static void On(UnityEvent e, UnityAction call) => UnityEventTools.AddPersistentListener(e, call);
+    static void On(UnityEventBase e, UnityAction call) => UnityEventTools.AddVoidPersistentListener(e, call);
     static void On(UnityEventBase e, UnityAction<bool> call, bool value) => UnityEventTools.AddBoolPersistentListener(e, call, value);
 
     static TMP_Text Text(string name, Transform parent, float x, float y, string id = null, string text = "")
@@ -263,7 +263,7 @@ public static class Scenes
         Slider Volume(string name, float y, UnityAction call)
         {
             var slider = Ui(name, options.transform, 100, y, 400, 40).AddComponent<Slider>();
-            UnityEventTools.AddVoidPersistentListener(slider.onValueChanged, call);
+            On(slider.onValueChanged, call);
             Text(name + "Label", options.transform, -250, y, "opt_" + name.ToLowerInvariant());
             return slider;
         }

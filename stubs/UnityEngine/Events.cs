@@ -75,7 +75,6 @@ namespace UnityEditor.Events
                 boolArgument = boolArgument, stringArgument = stringArgument
             });
 
-        public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call) => Add(unityEvent, call, 0);
         public static void AddVoidPersistentListener(UnityEventBase unityEvent, UnityAction call) => Add(unityEvent, call, 0);
         public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument) => Add(unityEvent, call, 1, argument);
         public static void AddStringPersistentListener(UnityEventBase unityEvent, UnityAction<string> call, string argument) => Add(unityEvent, call, 2, false, argument);
