@@ -45,11 +45,10 @@ namespace UnityEngine
         {
             get
             {
-                var file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config", "unity3d", Application.productName, "prefs");
-                if (file == path) return values;
-                path = file;
-                values = File.Exists(file)
-                    ? File.ReadAllLines(file).Select(l => l.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1]))
+                if (path != null) return values;
+                path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config", "unity3d", Application.productName, "prefs");
+                values = File.Exists(path)
+                    ? File.ReadAllLines(path).Select(l => l.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1]))
                     : new Dictionary<string, int>();
                 return values;
             }
