@@ -40,14 +40,14 @@ public class CreditScroller : MonoBehaviour
         while (timeElapsed < scrollTime)
         {
             Canvas.ForceUpdateCanvases();
-            newPosition = new Vector2(container.position.x, Mathf.Lerp(startPosition, endPosition, timeElapsed / scrollTime));
+            newPosition = new Vector2(container.localPosition.x, Mathf.Lerp(startPosition, endPosition, timeElapsed / scrollTime));
             container.transform.localPosition = newPosition;
             timeElapsed += Time.deltaTime;
             yield return null;
         }
         // Snaps to the exact end, because the last lerp step stops short of t = 1. The main menu
         // follows 5 seconds later.
-        newPosition = new Vector2(container.position.x, endPosition);
+        newPosition = new Vector2(container.localPosition.x, endPosition);
         container.transform.localPosition = newPosition;
         finishedScrolling = true;
         yield return new WaitForSeconds(5f);

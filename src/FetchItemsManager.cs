@@ -227,7 +227,10 @@ public class FetchItemsManager : MonoBehaviour
 
             GameObject newSpawn = CheckSpawnPoint(thisItem);
             thisItem.spawnPoint = newSpawn;
-            thisItem.spawnPointName = newSpawn.name;
+            if (newSpawn)
+            {
+                thisItem.spawnPointName = newSpawn.name;
+            }
             spawnPoints.Remove(newSpawn);
 
             if (thisItem.spawnPoint)

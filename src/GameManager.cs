@@ -482,12 +482,13 @@ public class GameManager : MonoBehaviour
             }
             
             // Listeners are added every time a scene loads. Buttons that survive the load, such as
-            // those under this persistent object, collect an extra click sound each time.
+            // those under this persistent object, drop the one added before so each click sounds once.
             Button[] allButtonsInScene = FindObjectsOfType<Button>(true);
 
             // Percorrer todos os botões e fazer um som ao clicar neles
             foreach (var button in allButtonsInScene)
             {
+                button.onClick.RemoveListener(ButtonSound);
                 button.onClick.AddListener(ButtonSound);
             }
         }

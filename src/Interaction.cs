@@ -228,7 +228,7 @@ public class Interaction : MonoBehaviour
                 cvCam.Follow = FullInteraction[0].zoomTarget;
                 cvCam.transform.GetComponentInChildren<CinemachineFramingTransposer>().m_TrackedObjectOffset = Vector3.zero;
                 // The inspect sprite's alpha follows the zoom in, and returns to 0 on the way out.
-                yield return ZoomRevealLerp(FullInteraction[0].zoomValue, FullInteraction[0].zoomSpeed, 255f, FullInteraction[0].inspectSprite);
+                yield return ZoomRevealLerp(FullInteraction[0].zoomValue, FullInteraction[0].zoomSpeed, 1f, FullInteraction[0].inspectSprite);
                 foreach (var item in FullInteraction[0].dialogueFlow)
                 {
                     yield return DialogueTextSetter(item);

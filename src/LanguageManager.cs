@@ -59,7 +59,14 @@ public class LanguageManager : MonoBehaviour
             
             Debug.Log(fileContent);
             
-            LocalizationData fileData = JsonUtility.FromJson<LocalizationData>(fileContent);
+            LocalizationData fileData = null;
+            try
+            {
+                fileData = JsonUtility.FromJson<LocalizationData>(fileContent);
+            }
+            catch (Exception)
+            {
+            }
             
             TextAsset resourceJson = Resources.Load<TextAsset>("localization");
 

@@ -102,7 +102,7 @@ public class GameTests : World
         var camera = Find<Cinemachine.CinemachineVirtualCamera>("VirtualCamera");
         Run("wait 1", "wait 1");
         Assert.Equal(2.5f, camera.m_Lens.OrthographicSize);
-        Assert.True(Find<SpriteRenderer>("PaintingClose").color.a > 0);
+        Assert.Equal(1, Find<SpriteRenderer>("PaintingClose").color.a);
         Assert.Equal("A painting of the house.", Speech.GetComponent<TMP_Text>().text);
         Run("tap 0 -2", "wait 1");
         Assert.Equal("Someone drew a hatch on the ceiling.", Speech.GetComponent<TMP_Text>().text);

@@ -65,11 +65,13 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void ButtonsClickAndMuteSilencesEverythingUntilUnmuted()
+    public void ButtonsClickOnceAndMuteSilencesEverythingUntilUnmuted()
     {
-        Run("wait 2", "click Options");
-        Assert.Contains("Clicking", Sounds);
-        Run("click Mute", "wait 1");
+        Run("wait 2", "click Credits");
+        Assert.True(Until(() => State == GameManager.GameStates.MENU));
+        Run("wait 1", "click Options", "click CloseOptions");
+        Assert.Equal(2, Sounds.Count(s => s == "Clicking"));
+        Run("click Options", "click Mute", "wait 1");
         AudioManager.Instance.PlayEffect("Clicking");
         Assert.Empty(Sounds);
         Run("click UnMute", "wait 1");
@@ -92,9 +94,15 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void ANewerBundledLocalisationReplacesAnOlderFileOnly()
+    public void ANewerBundledLocalisationReplacesAnOlderOrUnreadableFileOnly()
     {
         var path = LanguageManager.GetLocalizationPath();
+        File.WriteAllText(path, "not json");
+        Engine.Reset();
+        Engine.Load("Boot");
+        Run("wait 2");
+        Assert.Contains("text Label: New Game", Look());
+        Assert.Contains("\"version\": 1", File.ReadAllText(path));
         File.WriteAllText(path, File.ReadAllText(path).Replace("\"version\": 1", "\"version\": 0").Replace("New Game", "Old Game"));
         Engine.Reset();
         Engine.Load("Boot");

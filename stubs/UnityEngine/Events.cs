@@ -52,6 +52,7 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => runtime.Add(call);
+        public void RemoveListener(UnityAction call) => runtime.Remove(call);
         public void Invoke() => Call(new object[0]);
     }
 
