@@ -114,19 +114,19 @@ public class GameManager : MonoBehaviour
     public GameObject[] FetchAnonItems()
     {
         var itemsFetch = new List<GameObject>();
-        var selectedIndices = new HashSet<GameObject>();
+        var selectedItems = new HashSet<GameObject>();
 
         // The second bound stops the loop once every item is taken, so a count larger than the
         // pool cannot spin forever. An empty pool returns an empty array.
         while (itemsFetch.Count < anonItemsCount && itemsFetch.Count < allFetchItems.Length)
         {
-            var randomIndex = allFetchItems[UnityEngine.Random.Range(0, allFetchItems.Length)];
+            var randomItem = allFetchItems[UnityEngine.Random.Range(0, allFetchItems.Length)];
 
             // HashSet.Add returns false on a repeat pick, so duplicates are skipped and the loop
             // simply draws again.
-            if (selectedIndices.Add(randomIndex))
+            if (selectedItems.Add(randomItem))
             {
-                itemsFetch.Add(randomIndex);
+                itemsFetch.Add(randomItem);
             }
         }
 
@@ -371,14 +371,14 @@ public class GameManager : MonoBehaviour
         /// "LoadGame" is not a real scene; it loads "Game" and flags that the saved state should be
         /// restored into it.
         /// </summary>
-        IEnumerator LoadScene(String es)
+        IEnumerator LoadScene(String sceneName)
         {
             var isLoadGame = false;
 
-            if (es.Equals("LoadGame"))
+            if (sceneName.Equals("LoadGame"))
             {
-                Debug.Log("Check " + es);
-                es = "Game";
+                Debug.Log("Check " + sceneName);
+                sceneName = "Game";
                 isLoadGame = true;
             }
             
@@ -392,7 +392,7 @@ public class GameManager : MonoBehaviour
             }
 
             // Cria variável que faz o load
-            var asyncLoadLevel = SceneManager.LoadSceneAsync(es, LoadSceneMode.Single);
+            var asyncLoadLevel = SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Single);
             
             // Fica a fazer wait até terminar
             while (!asyncLoadLevel.isDone)
@@ -405,7 +405,7 @@ public class GameManager : MonoBehaviour
             
             // Assim que acaba de dar load, faz processamento
 
-            if (es == "MainMenu")
+            if (sceneName == "MainMenu")
             {
                 // Dá Fade In
                 PlayLoadedAnimation();
@@ -420,7 +420,7 @@ public class GameManager : MonoBehaviour
                 ChangeGameState(GameStates.MENU);
             }
 
-            if (es == "Credits")
+            if (sceneName == "Credits")
             {
                 // Dá Fade In
                 PlayLoadedAnimation();
@@ -435,7 +435,7 @@ public class GameManager : MonoBehaviour
                 ChangeGameState(GameStates.CREDITS);
             }
 
-            if (es == "Game")
+            if (sceneName == "Game")
             {
                 // The new scene's ScenesManager registers itself here; until it does, none of the
                 // restore below can run.
@@ -463,14 +463,6 @@ public class GameManager : MonoBehaviour
                     
                     currentScenesManager.LoadState(currentScene);
                     
-                    // Collect each FetchItem's itemName
-                    string[] itemNames = new string[currentFetchItemsManager.generatedObjects.Length];
-                    for (int i = 0; i < currentFetchItemsManager.generatedObjects.Length; i++)
-                    {
-                        itemNames[i] = currentFetchItemsManager.generatedObjects[i].itemName;
-                    }
-
-                    // Now pass the array correctly
                     currentFetchItemsManager.GenerateSavedObjects(currentFetchItemsManager.generatedObjects);
                 }
                 else
