@@ -286,7 +286,7 @@ public class FetchItemsManager : MonoBehaviour
         }
         catch (Exception e)
         {
-            Debug.LogError(e.Message ?? "");
+            Debug.LogError(e.Message);
             return null;
         }
     }

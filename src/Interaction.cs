@@ -76,14 +76,14 @@ public class Interaction : MonoBehaviour
         public UnityEvent onEvent;
     }
 
-    [SeparatorAttribute("General Settings")]
+    [Separator("General Settings")]
     public ScenesManager scenesManager;
     public CinemachineVirtualCamera cvCam;
     public SpriteRenderer playerSprite;
     public PointClicker playerController;
     public Transform[] propWaypoints;
 
-    [SeparatorAttribute("Interaction Settings")]
+    [Separator("Interaction Settings")]
     public InteractionSettings[] FullInteraction;
 
     private GameObject lastActive;
@@ -134,7 +134,7 @@ public class Interaction : MonoBehaviour
     }
     IEnumerator InteractionTypeSolver(InteractionSettings thisInteraction)
     {
-        Debug.Log(thisInteraction.type.ToString() ?? "");
+        Debug.Log(thisInteraction.type.ToString());
         switch (thisInteraction.type)
         {
             case InteractionType.MOVE:

@@ -32,7 +32,7 @@ public class LanguageManager : MonoBehaviour
     {
         // Resolves to Documents/Saved Games/<productName>/textData.derpy, alongside the save
         // games.
-        return System.IO.Path.Combine(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Saved Games", Application.productName), "textData.derpy");   
+        return Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Saved Games", Application.productName), "textData.derpy");   
     }
     
     // Load localization data from Resources

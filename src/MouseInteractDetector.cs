@@ -11,7 +11,7 @@ public class MouseInteractDetector : MonoBehaviour
         // Outside PLAYING the cursor keeps whatever it last showed.
         if(GameManager.Instance.GetCurrentState() != GameManager.GameStates.PLAYING) return;
         // A zero-direction ray only hits colliders under the pointer.
-        RaycastHit2D hit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition),Vector2.zero,Mathf.Infinity,mask);;
+        RaycastHit2D hit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition),Vector2.zero,Mathf.Infinity,mask);
         // Both branches set the same cursor; only a miss restores the system cursor.
         if(hit){
             if(hit.transform.tag.Equals("Interactable")){

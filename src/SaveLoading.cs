@@ -96,7 +96,7 @@ public class SaveLoading : MonoBehaviour
             GameManager.Instance.auxItemsSaved = sceneToLoad.CurrentGeneratedItems;
 
             // A save whose CurrentScene matches no live scene leaves currentScene unchanged.
-            if (scene.Name == (sceneToLoad.CurrentScene).Name)
+            if (scene.Name == sceneToLoad.CurrentScene.Name)
             {
                 GameManager.Instance.currentScene = scene;
             }
@@ -175,7 +175,7 @@ public class SaveLoading : MonoBehaviour
             var snapshotButton = thisSave.transform.Find("HorizontalGroup/Snapshot").transform.GetComponent<Button>();
             var nameText = thisSave.transform.Find("HorizontalGroup/VerticalGroup/SaveName").transform.GetComponent<TMPro.TMP_Text>();
             var dateText = thisSave.transform.Find("HorizontalGroup/VerticalGroup/SaveDate").transform.GetComponent<TMPro.TMP_Text>();
-            var playButton = thisSave.transform.transform.GetComponent<Button>();
+            var playButton = thisSave.GetComponent<Button>();
             var deleteButton = thisSave.transform.Find("SaveDelete").transform.GetComponent<Button>();
                 
             // Nome e Data
