@@ -592,7 +592,7 @@ public class ScenesManager : MonoBehaviour
         yield return new WaitForSeconds(duration);
 
         // Load scene change
-        yield return ChangeSceneAsync(1);
+        yield return ChangeSceneAsync((int)ScenesIds.UPSTAIRHALLWAY);
 
         // Hide cinematic scene
         yield return StartCoroutine(FadeCinematic(cinematic, 0.0f, fadeSpeed));
